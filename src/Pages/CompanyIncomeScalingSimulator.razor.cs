@@ -320,10 +320,19 @@ public class CompanyIncomeScalingSimulator : ComponentBase
     }
 
     /// <summary>
-    /// Recalculate runs here so every render, including the ones after add, remove, rename and
-    /// skill changes, shows figures derived from the current employee list. If the work moved into
-    /// the handlers instead, each handler would need to call it, or the table would show stale
-    /// numbers.
+    /// Blazor does not call ShouldRender before the first render, so the figures of the empty
+    /// company are worked out here.
+    /// </summary>
+    protected override void OnInitialized()
+    {
+        Recalculate();
+    }
+
+    /// <summary>
+    /// Recalculate runs here so every render after the first, including the ones after add,
+    /// remove, rename and skill changes, shows figures derived from the current employee list. If
+    /// the work moved into the handlers instead, each handler would need to call it, or the table
+    /// would show stale numbers.
     /// </summary>
     protected override bool ShouldRender()
     {

@@ -187,6 +187,8 @@ public class FoodCalculator : ComponentBase
 			pager.OpenComponent<MudTablePager>(0);
 			pager.CloseComponent();
 		}));
+		// The header brings its own two rows, so the table must not wrap it in a row of its own.
+		builder.AddAttribute(16, "CustomHeader", true);
 		builder.CloseComponent();
 	}
 
@@ -223,7 +225,7 @@ public class FoodCalculator : ComponentBase
 		builder.CloseComponent();
 
 		builder.OpenComponent<MudTHeadRow>(3);
-		builder.AddAttribute(4, "IsCheckable", true);
+		builder.AddAttribute(4, "Checkable", true);
 		builder.AddAttribute(5, "ChildContent", (RenderFragment)(row =>
 		{
 			RenderSortableHeader(row, 0, "Name", x => x.FoodItem.Name, null);
@@ -321,7 +323,7 @@ public class FoodCalculator : ComponentBase
 
 	private static void RenderNutrientChip(RenderTreeBuilder builder, int sequence, string cssClass, float value)
 	{
-		builder.OpenComponent<MudChip>(sequence);
+		builder.OpenComponent<MudChip<string>>(sequence);
 		builder.AddAttribute(sequence + 1, "Color", Color.Primary);
 		builder.AddAttribute(sequence + 2, "Class", cssClass);
 		builder.AddAttribute(sequence + 3, "ChildContent", (RenderFragment)(content => content.AddContent(0, value)));

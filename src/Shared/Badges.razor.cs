@@ -49,7 +49,7 @@ public class VictoryBadge : ComponentBase
         }
 
         BuildHeading(tooltip, 36, "Conditions:");
-        tooltip.OpenComponent<MudList>(41);
+        tooltip.OpenComponent<MudList<string>>(41);
         tooltip.AddAttribute(42, "Dense", true);
         tooltip.AddAttribute(43, "ChildContent", (RenderFragment)(list =>
         {
@@ -60,7 +60,7 @@ public class VictoryBadge : ComponentBase
             {
                 // Every item shares sequence 44, which is valid inside a loop but means items are
                 // diffed by position, not identity.
-                list.OpenComponent<MudListItem>(44);
+                list.OpenComponent<MudListItem<string>>(44);
                 list.AddAttribute(45, "Text", $"{number}. {condition}");
                 list.CloseComponent();
             }
@@ -68,13 +68,13 @@ public class VictoryBadge : ComponentBase
         tooltip.CloseComponent();
 
         BuildHeading(tooltip, 47, "Rewards (for next cycle):");
-        tooltip.OpenComponent<MudList>(52);
+        tooltip.OpenComponent<MudList<string>>(52);
         tooltip.AddAttribute(53, "Dense", true);
         tooltip.AddAttribute(54, "ChildContent", (RenderFragment)(list =>
         {
             foreach (string reward in VictoryDetails.Rewards)
             {
-                list.OpenComponent<MudListItem>(55);
+                list.OpenComponent<MudListItem<string>>(55);
                 list.AddAttribute(56, "Text", reward);
                 list.CloseComponent();
             }

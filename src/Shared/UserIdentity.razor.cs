@@ -1,0 +1,9 @@
+using Microsoft.AspNetCore.Components;
+
+namespace EcoTormeVelScoreboard.Frontend.Shared;
+
+public partial class UserIdentity
+{
+    [Parameter]
+    public string? Username { get; set; }
+}
