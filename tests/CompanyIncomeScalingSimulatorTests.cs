@@ -26,10 +26,15 @@ public class CompanyIncomeScalingSimulatorTests : SiteContext
 
         page.Find("button.mud-error-text").Click();
 
-        figures = Figures(page);
-        Assert.StartsWith("2 (Pottery, Farming)", figures[0]);
-        Assert.StartsWith("2 (", figures[1]);
-        Assert.StartsWith("100.00%", figures[2]);
+        // The select of the first card now shows the second employee, and MudBlazor updates it in
+        // the background.
+        page.WaitForAssertion(() =>
+        {
+            figures = Figures(page);
+            Assert.StartsWith("2 (Pottery, Farming)", figures[0]);
+            Assert.StartsWith("2 (", figures[1]);
+            Assert.StartsWith("100.00%", figures[2]);
+        });
     }
 
     private static string[] Figures(IRenderedComponent<CompanyIncomeScalingSimulator> page) =>

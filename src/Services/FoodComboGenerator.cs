@@ -3,37 +3,46 @@ using EcoTormeVelScoreboard.Frontend.Models;
 namespace EcoTormeVelScoreboard.Frontend.Services;
 
 /// <summary>
-/// Climbs from one portion of each food to the combo with the highest total: each iteration takes
-/// the step that raises the total most, one portion more or less of a food or one portion moved
-/// from one food to another, until no step raises it.
+/// Searches whole-portion combos of the given foods for the highest total. It grows combos one
+/// portion at a time, keeping the best few of each size, then climbs from the best one by one
+/// portion more or less of a food until no such step raises the total.
 /// </summary>
 public class FoodComboGenerator : IFoodComboGenerator
 {
-    private const int MaxIterations = 500;
+    /// <summary>
+    /// How many combos of each size are grown further.
+    /// </summary>
+    private const int BeamWidth = 10;
 
     /// <summary>
-    /// The total depends only on the ratio of portions, so a step must gain more than rounding to
-    /// count, or the search would keep scaling the same ratio up.
+    /// The largest combo grown, in portions; the total depends only on the ratio of portions, so
+    /// larger combos only refine it.
+    /// </summary>
+    private const int MaxPortions = 24;
+
+    private const int MaxIterations = 200;
+
+    /// <summary>
+    /// A step must gain more than rounding to count, or equal ratios of different sizes would
+    /// replace each other.
     /// </summary>
     private const float MinGain = 1e-4f;
 
     private readonly IFoodService foodService;
-    private readonly IReadOnlyDictionary<FoodItem, float> tastinessBonuses;
     private readonly IReadOnlyList<FoodItem> foodItems;
-    private readonly IReadOnlyList<Gradients> steps;
+    private readonly IReadOnlyDictionary<FoodItem, float> tastinessBonuses;
+
+    /// <summary>
+    /// One portion more of each food.
+    /// </summary>
+    private readonly IReadOnlyList<Gradients> additions;
 
     public FoodComboGenerator(IFoodService foodService, IEnumerable<FoodItem> foodItems, IReadOnlyDictionary<FoodItem, float> tastinessBonuses)
     {
         this.foodService = foodService;
         this.foodItems = foodItems.ToList();
         this.tastinessBonuses = tastinessBonuses;
-
-        steps = this.foodItems.Select(food => new Gradients { [food] = 1f })
-            .Concat(this.foodItems.Select(food => new Gradients { [food] = -1f }))
-            .Concat(this.foodItems.SelectMany(to => this.foodItems
-                .Where(from => from != to)
-                .Select(from => new Gradients { [to] = 1f, [from] = -1f })))
-            .ToList();
+        additions = this.foodItems.Select(food => new Gradients { [food] = 1f }).ToList();
     }
 
     public event Action<FoodCombo, FoodBonusCalculation>? OnNewCombo;
@@ -58,39 +67,36 @@ public class FoodComboGenerator : IFoodComboGenerator
     {
         await Task.Yield();
 
-        var current = new FoodCombo(foodItems.Select(food => new KeyValuePair<FoodItem, int>(food, 1)));
-        var currentBonus = foodService.GetComboBonus(current, tastinessBonuses);
-        SetBest(current, currentBonus);
+        var beam = new[] { new Gradients() };
+        while (Iterations < MaxPortions)
+        {
+            NextIteration();
+            var level = beam
+                .SelectMany(position => additions.Select(addition => Evaluate(position + addition)))
+                .DistinctBy(x => string.Join(",", foodItems.Select(food => x.Position[food])))
+                .OrderByDescending(x => x.Bonus.Total)
+                .Take(BeamWidth)
+                .ToArray();
+            Offer(level[0].Combo, level[0].Bonus);
+            beam = level.Select(x => x.Position).ToArray();
+            await Task.Yield();
+        }
 
+        var steps = additions.Concat(additions.Select(addition => addition * -1f)).ToArray();
         while (Iterations < MaxIterations)
         {
-            Iterations++;
-            OnNewIteration?.Invoke(Iterations);
-
-            var position = new Gradients(current);
-            var improved = false;
-            foreach (var step in steps)
-            {
-                var next = position + step;
-                if (next.Any(pair => pair.Value < 0))
-                {
-                    continue;
-                }
-
-                var combo = new FoodCombo(next.Select(pair => new KeyValuePair<FoodItem, int>(pair.Key, (int)MathF.Round(pair.Value))));
-                var bonus = foodService.GetComboBonus(combo, tastinessBonuses);
-                if (bonus.Total > currentBonus.Total + MinGain)
-                {
-                    (current, currentBonus, improved) = (combo, bonus, true);
-                }
-            }
-
-            if (!improved)
+            NextIteration();
+            var position = new Gradients(BestCombo);
+            var neighbour = steps
+                .Select(step => position + step)
+                .Where(next => next.All(pair => pair.Value >= 0))
+                .Select(Evaluate)
+                .MaxBy(x => x.Bonus.Total);
+            if (!Offer(neighbour.Combo, neighbour.Bonus))
             {
                 break;
             }
 
-            SetBest(current, currentBonus);
             await Task.Yield();
         }
 
@@ -98,10 +104,31 @@ public class FoodComboGenerator : IFoodComboGenerator
         OnComplete?.Invoke();
     }
 
-    private void SetBest(FoodCombo combo, FoodBonusCalculation bonus)
+    private void NextIteration()
     {
+        Iterations++;
+        OnNewIteration?.Invoke(Iterations);
+    }
+
+    private (Gradients Position, FoodCombo Combo, FoodBonusCalculation Bonus) Evaluate(Gradients position)
+    {
+        var combo = new FoodCombo(position.Select(pair => new KeyValuePair<FoodItem, int>(pair.Key, (int)MathF.Round(pair.Value))));
+        return (position, combo, foodService.GetComboBonus(combo, tastinessBonuses));
+    }
+
+    /// <summary>
+    /// Takes the combo as the best when it is the first or beats the best so far.
+    /// </summary>
+    private bool Offer(FoodCombo combo, FoodBonusCalculation bonus)
+    {
+        if (Iterations > 1 && bonus.Total <= BestBonus.Total + MinGain)
+        {
+            return false;
+        }
+
         BestCombo = combo;
         BestBonus = bonus;
         OnNewCombo?.Invoke(combo, bonus);
+        return true;
     }
 }
