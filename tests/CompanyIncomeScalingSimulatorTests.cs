@@ -20,9 +20,13 @@ public class CompanyIncomeScalingSimulatorTests : SiteContext
         ChooseSkills(page, 1, "Pottery", "Farming");
 
         var figures = Figures(page);
-        Assert.StartsWith("5 (", figures[0]);
-        Assert.Equal("3 (The employee with the most skills has this amount)", figures[1]);
-        Assert.StartsWith("72.25%", figures[2]);
+        page.WaitForAssertion(() =>
+        {
+            figures = Figures(page);
+            Assert.StartsWith("5 (", figures[0]);
+            Assert.Equal("3 (The employee with the most skills has this amount)", figures[1]);
+            Assert.StartsWith("72.25%", figures[2]);
+        });
 
         page.Find("button.mud-error-text").Click();
 

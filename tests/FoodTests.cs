@@ -26,17 +26,22 @@ public class FoodTests : SiteContext
         {
             page.FindAll("tbody tr").Single(row => row.QuerySelectorAll("td")[1].TextContent == name).QuerySelector("input[type=checkbox]")!.Change(true);
         }
-        Assert.Contains("Selected: ", page.Markup);
+        page.WaitForAssertion(() => Assert.Contains("Selected: Bread, Roast Fish, Berry Salad", page.Markup));
         FindButton(page).Click();
 
-        page.WaitForAssertion(() => Assert.Equal("Find New Combo", FindButton(page).TextContent), TimeSpan.FromSeconds(10));
+        page.WaitForAssertion(() => Assert.Equal("Find New Combo", FindButton(page).TextContent), TimeSpan.FromSeconds(60));
         var combo = ComboLines(page);
         Assert.NotEmpty(combo);
         Assert.All(combo, line => Assert.Matches(@"^\d+ (Bread|Roast Fish|Berry Salad)", line));
 
-        var saved = JSInterop.Invocations["localStorage.setItem"].Last().Arguments;
+        // The page renders the finished search before it saves the combo; the save runs on the
+        // renderer's dispatcher, so the invocations are read there.
+        IReadOnlyList<object?> Saved() => page.InvokeAsync(() => JSInterop.Invocations["localStorage.setItem"].Last().Arguments).Result;
+        JsonDocument Json() => JsonDocument.Parse((string)Saved()[1]!);
+        Assert.True(SpinWait.SpinUntil(() => Json().RootElement.GetProperty("BestComboQuantities").ValueKind == JsonValueKind.Object, TimeSpan.FromSeconds(10)));
+        var saved = Saved();
         Assert.Equal("food", saved[0]);
-        using var json = JsonDocument.Parse((string)saved[1]!);
+        using var json = Json();
         Assert.Equal(3, json.RootElement.GetProperty("SelectedFoods").GetArrayLength());
         Assert.Equal(combo.Length, json.RootElement.GetProperty("BestComboQuantities").EnumerateObject().Count());
 

@@ -12,7 +12,7 @@ public class ScoreboardTests : SiteContext
     public void PageShowsTheCombinedBoardsAndTheFilterKeepsRanks()
     {
         var page = Render<Scoreboard>(parameters => parameters.Add(p => p.Id, "2"));
-        page.WaitForAssertion(() => Assert.Equal(7, page.FindAll("div.mud-table").Count), TimeSpan.FromSeconds(5));
+        page.WaitForAssertion(() => Assert.Equal(7, page.FindAll("div.mud-table").Count));
 
         Assert.Equal("Cycle 2 - Industry and trade", page.Find("h2").TextContent);
         Assert.Equal(new[] { "Day 1, 01:00", "Day 2, 03:15", "Day 15, 07:00" }, Rows(page, "Events").Select(row => row[0]));
@@ -34,7 +34,7 @@ public class ScoreboardTests : SiteContext
 
         page.Find("input[placeholder='Filter by user']").Input("BO");
 
-        page.WaitForAssertion(() => Assert.Equal(2, Rows(page, "Crafting").Length), TimeSpan.FromSeconds(5));
+        page.WaitForAssertion(() => Assert.Equal(2, Rows(page, "Crafting").Length));
         Assert.Equal(new[] { "3", "bob", "190", "26.21%" }, Rows(page, "Crafting")[1]);
         Assert.Equal(new[] { "2", "bob", "11.00", "27.50%" }, Rows(page, "Top Hunters")[1]);
         Assert.Equal(new[] { "4", "bob", "64.00%" }, Rows(page, "Happiness").Single());

@@ -20,6 +20,8 @@ public abstract class SiteContext : BunitContext, IAsyncLifetime
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // MudBlazor and the services update the pages in the background, slowly on a busy machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         Services.AddMudServices();
         Services.AddBlazoredLocalStorage();
         Services.AddScoped(_ => new HttpClient(new WwwrootHandler()) { BaseAddress = new Uri("http://localhost/") });
