@@ -52,6 +52,17 @@ public class FoodTests : SiteContext
     }
 
     [Fact]
+    public void PageLoadsWithoutASavedCombinationThatNamesARemovedFood()
+    {
+        JSInterop.Setup<string>("localStorage.getItem", "food").SetResult("""{"BestComboQuantities":{"BreadItem":2,"RemovedPieItem":3},"SelectedFoods":["BreadItem"]}""");
+
+        var page = Render<FoodCalculator>();
+
+        page.WaitForAssertion(() => Assert.Contains("Selected: Bread", page.Markup));
+        Assert.Empty(ComboLines(page));
+    }
+
+    [Fact]
     public void BonusAveragesNutrientsAndTasteByCalories()
     {
         var combo = new FoodCombo(new Dictionary<FoodItem, int> { [Stew] = 2, [Salad] = 1 });

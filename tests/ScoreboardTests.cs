@@ -38,6 +38,11 @@ public class ScoreboardTests : SiteContext
         Assert.Equal(new[] { "3", "bob", "190", "26.21%" }, Rows(page, "Crafting")[1]);
         Assert.Equal(new[] { "2", "bob", "11.00", "27.50%" }, Rows(page, "Top Hunters")[1]);
         Assert.Equal(new[] { "4", "bob", "64.00%" }, Rows(page, "Happiness").Single());
+
+        // Only the period changes, so the page stays, and this period has no events to show.
+        page.Render(parameters => parameters.Add(p => p.Id, "3"));
+        page.WaitForAssertion(() => Assert.Equal("Cycle 3", page.Find("h2").TextContent));
+        Assert.DoesNotContain("Events", page.FindAll(".mud-toolbar h6").Select(title => title.TextContent));
     }
 
     [Fact]

@@ -25,6 +25,6 @@ public class TimelineTests : SiteContext
         Assert.True(badges[1].VictoryDetails!.Achieved);
         Assert.Equal(Color.Default, page.FindComponents<MudIcon>().First(icon => icon.Instance.Icon == badges[0].Icon).Instance.Color);
 
-        Assert.Equal(new[] { "scoreboards/2" }, page.FindAll("a").Select(link => link.GetAttribute("href")));
+        Assert.Equal(new[] { "scoreboards/2", "scoreboards/3" }, page.FindAll("a").Select(link => link.GetAttribute("href")));
     }
 }

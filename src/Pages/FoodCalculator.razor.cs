@@ -354,15 +354,16 @@ public class FoodCalculator : ComponentBase
 			element.OnTastinessLevelChanged += HandleFoodItemTastinessLevelChanged;
 		}
 
-		if (localStorageData.BestComboQuantities is not null)
+		// A saved combo that names a food the fetched food data no longer has is not shown.
+		if (localStorageData.BestComboQuantities is not null && localStorageData.BestComboQuantities.Keys.All(name => foodModel.FoodItems.Any(x => x.InternalName == name)))
 		{
 			// This uses the same rating-to-weight mapping as CalculateBestCombo. Tastiness has
 			// already been restored above, so the restored bonus uses the saved ratings.
 			var tastinessLevels = new Dictionary<FoodItem, float>(foodItemViewModels.Select(x => new KeyValuePair<FoodItem, float>(x.FoodItem, (x.TastinessLevel - 4) * 0.1f)));
 
-			// Single throws if a stored InternalName no longer exists in the fetched food data, or
-			// if it appears more than once. It looks in all food items, not only the ones listed
-			// in the table, so foods with zero calories still resolve.
+			// Single throws if a stored InternalName appears more than once in the fetched food
+			// data. It looks in all food items, not only the ones listed in the table, so foods
+			// with zero calories still resolve.
 			currentBestCombo = new FoodCombo(localStorageData.BestComboQuantities.Select(pair => new KeyValuePair<FoodItem, int>(foodModel.FoodItems.Single(x => x.InternalName == pair.Key), pair.Value)));
 			currentBestComboCalc = foodService.GetComboBonus(currentBestCombo.Value, tastinessLevels);
 		}
@@ -408,6 +409,9 @@ public class FoodCalculator : ComponentBase
 		// For example, level 6 gives 0.2, level 4 gives 0 and level 1 gives -0.3. It must match
 		// the mapping used when restoring a saved combo on load.
 		var tastinessLevels = new Dictionary<FoodItem, float>(foodItemViewModels.Select(x => new KeyValuePair<FoodItem, float>(x.FoodItem, (x.TastinessLevel - 4) * 0.1f)));
+		// The combo of the previous search belongs to another selection or rating, so it goes.
+		currentBestCombo = null;
+		currentBestComboCalc = null;
 		comboGenerator = foodService.FindBestCombo(selectedItems.Select(x => x.FoodItem).ToHashSet(), tastinessLevels);
 		comboGenerator.OnNewCombo += (bestCombo, bestBonus) =>
 		{
@@ -420,10 +424,9 @@ public class FoodCalculator : ComponentBase
 		{
 			StateHasChanged();
 
-			// This assumes at least one OnNewCombo fired before completion; with no combo found,
-			// currentBestCombo is still null here, and Value throws. Only the final best is
-			// stored, keyed by InternalName, so a reload can rebuild it.
-			localStorageData.BestComboQuantities = new Dictionary<string, int>(currentBestCombo!.Value.Quantities.Select(pair => new KeyValuePair<string, int>(pair.Key.InternalName, pair.Value)));
+			// Only the final best is stored, keyed by InternalName, so a reload can rebuild it. With
+			// no combo found, null is stored, so a reload shows none.
+			localStorageData.BestComboQuantities = currentBestCombo is null ? null : new Dictionary<string, int>(currentBestCombo.Value.Quantities.Select(pair => new KeyValuePair<string, int>(pair.Key.InternalName, pair.Value)));
 			SaveLocalData();
 		};
 	}

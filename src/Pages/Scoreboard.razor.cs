@@ -38,11 +38,15 @@ public partial class Scoreboard
         config = await configService.FetchConfig(Id);
         scoreboards = await scoreboardService.FetchScoreboards(Id);
 
-        // scoreboardEvents is only assigned here. Without events it stays null and the events view
-        // is left out.
+        // Without events scoreboardEvents is null, also after a period that had them, and the
+        // events view is left out.
         if (config.HasEvents)
         {
             scoreboardEvents = (await eventsService.FetchEvents(Id)).Events;
+        }
+        else
+        {
+            scoreboardEvents = null;
         }
 
         title = timelineEntry.Title + (string.IsNullOrEmpty(timelineEntry.Subtext) ? "" : " - " + timelineEntry.Subtext);

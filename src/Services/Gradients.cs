@@ -4,7 +4,7 @@ namespace EcoTormeVelScoreboard.Frontend.Services;
 
 /// <summary>
 /// A food-keyed vector whose missing entries read as 0. A default instance has null values and
-/// behaves as empty everywhere except enumeration.
+/// behaves as empty everywhere.
 /// </summary>
 internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
 {
@@ -217,12 +217,12 @@ internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
     }
 
     /// <summary>
-    /// Both enumerators use values directly.
+    /// Both enumerators use values directly, and enumerate nothing while it is null.
     /// </summary>
     public IEnumerator<KeyValuePair<FoodItem, float>> GetEnumerator()
     {
-        return values.GetEnumerator();
+        return (values ?? Enumerable.Empty<KeyValuePair<FoodItem, float>>()).GetEnumerator();
     }
 
-    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => values.GetEnumerator();
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 }
