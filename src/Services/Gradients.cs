@@ -13,7 +13,7 @@ internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
     public Gradients(FoodCombo foodCombo)
     {
         values = foodCombo.Quantities
-            .Select(pair => new KeyValuePair<FoodItem, float>(pair.Key, (float)pair.Value))
+            .Select(pair => new KeyValuePair<FoodItem, float>(pair.Key, pair.Value))
             .ToDictionary(p => p.Key, p => p.Value);
     }
 
@@ -29,7 +29,7 @@ internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
 
             return !values.TryGetValue(foodItem, out var entry)
                 ? 0f
-                : (float)entry;
+                : entry;
         }
         set
         {
@@ -59,9 +59,9 @@ internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
 
             // This is the Euclidean length. For {a:3, b:4} it is 5, so the result is {a:0.6,
             // b:0.8}. An all-zero vector divides by 0 and yields NaN.
-            var sumOfSquares = MathF.Sqrt((float)values.Sum(p => p.Value * p.Value));
+            var length = MathF.Sqrt(values.Sum(p => p.Value * p.Value));
 
-            return this / sumOfSquares;
+            return this / length;
         }
     }
 
@@ -134,7 +134,7 @@ internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
     }
 
     /// <summary>
-    /// Gets the result of multiplyig all components of the gradient by the constant value.
+    /// Gets the result of multiplying all components of the gradient by the constant value.
     /// </summary>
     public static Gradients operator *(Gradients left, float right)
     {
@@ -152,7 +152,7 @@ internal struct Gradients : IEnumerable<KeyValuePair<FoodItem, float>>
     }
 
     /// <summary>
-    /// Gets the result of multiplyig all components of the gradient by the constant value.
+    /// Gets the result of multiplying all components of the gradient by the constant value.
     /// </summary>
     public static Gradients operator *(float left, Gradients right)
     {
