@@ -185,7 +185,7 @@ public class CompanyIncomeScalingSimulator : ComponentBase
                                 actions.AddAttribute(45, "Color", Color.Error);
                                 // Removing by index relies on i matching the employee's position
                                 // in the current list.
-                                actions.AddAttribute(46, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleRemovePlayerClicked(i)));
+                                actions.AddAttribute(46, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleRemoveEmployeeClicked(i)));
                                 actions.CloseComponent();
                             }));
                             card.CloseComponent();
@@ -202,7 +202,7 @@ public class CompanyIncomeScalingSimulator : ComponentBase
                             content.OpenComponent<MudIconButton>(51);
                             content.AddAttribute(52, "Icon", Icons.Material.Filled.Add);
                             content.AddAttribute(53, "Size", Size.Large);
-                            content.AddAttribute(54, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleAddPlayerClicked));
+                            content.AddAttribute(54, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleAddEmployeeClicked));
                             content.CloseComponent();
                         }));
                         card.CloseComponent();
@@ -268,7 +268,7 @@ public class CompanyIncomeScalingSimulator : ComponentBase
         return $"{selectedValues.Count} skills selected";
     }
 
-    private void HandleAddPlayerClicked()
+    private void HandleAddEmployeeClicked()
     {
         // The default name numbers from the current count, so after removals the new name can
         // repeat an existing one. For example, removing the first of two employees and adding one
@@ -276,7 +276,7 @@ public class CompanyIncomeScalingSimulator : ComponentBase
         employees.Add(new Employee { Name = $"Employee {employees.Count + 1}" });
     }
 
-    private void HandleRemovePlayerClicked(int i)
+    private void HandleRemoveEmployeeClicked(int i)
     {
         employees.RemoveAt(i);
     }
